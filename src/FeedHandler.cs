@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Xml;
+using System.ServiceModel.Syndication;
+using System.Net;
+
+namespace GUI {
+    class FeedHandler {
+        /// <summary>
+        /// sets up the information about a feed
+        /// </summary>
+        public static Feed GetFeedInformation(string url) {
+            var f = new Feed { URL = url, Title = url };
+
+
+            try {
+                using (XmlReader reader = XmlReader.Create(url)) {
+                    SyndicationFeed feed = SyndicationFeed.Load(reader);
+                    reader.Close();
+
+                    // A feed without a description, or with no image url, throws here, skipping
+                    // the steps after it.
+                    f.Title = feed.Title.Text;
+                    f.Description = feed.Description.Text;
+                    var furl = (from l in feed.Links where (l.RelationshipType == "alternate") select l.Uri.AbsoluteUri).LastOrDefault();
+                    // The site page from the last alternate link is tried first, then the feed url
+                    // itself.
+                    f.Favicon = FaviconParser.Load(furl);
+                    if(string.IsNullOrEmpty(f.Favicon))
+                        f.Favicon = FaviconParser.Load(url);
+                    using (WebClient wc = new WebClient()) {
+                        f.Image = Convert.ToBase64String(wc.DownloadData(feed.ImageUrl));
+                    }
+                    
+                }
+
+            } catch (Exception) { }
+
+            return f;
+        }
+
+
+
+        /// <summary>
+        /// updates a feed and gets newer feed items
+        /// </summary>
+        public static int UpdateFeed(Feed feed) {
+            int newItems = 0;
+            try {
+                IList<string> knownIDs = feed.FeedItem.Select(b => b.OriginalID).ToList();
+
+                using (XmlReader reader = XmlReader.Create(feed.URL)) {
+                    SyndicationFeed syndica = SyndicationFeed.Load(reader);
+                    reader.Close();
+
+                    foreach (SyndicationItem item in syndica.Items) {
+                        if (!knownIDs.Contains(item.Id)) {
+                            newItems++;
+                            FeedItem ni = new FeedItem();
+                            ni.OriginalID = item.Id;
+                            // An item without a title or summary throws and ends the loop, keeping
+                            // the items already added.
+                            ni.Title = item.Title.Text;
+                            ni.Summary = item.Summary.Text;
+                            // DateTime drops the offset, so times are stored in the feed's own
+                            // zone.
+                            ni.PublishDate = item.PublishDate.DateTime;
+
+                            feed.FeedItem.Add(ni);
+                        }
+                    }
+                }
+
+            } catch (Exception e) { Console.WriteLine(e.Message); Console.WriteLine(e.StackTrace); }
+            return newItems;
+        }
+
+
+        public async static Task<int> UpdateFeedAsync(Feed feed) {
+            // LongRunning asks for a dedicated thread, since the fetch blocks on the network.
+            var task = new Task<int>(() => UpdateFeed(feed), TaskCreationOptions.LongRunning);
+            task.Start();
+            return await task;
+        }
+    }
+}
