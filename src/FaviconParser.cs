@@ -35,19 +35,15 @@ namespace GUI {
                 HtmlWeb client = new HtmlWeb();
                 HtmlDocument doc = client.Load(url);
             
+                // Absolute, protocol-relative, root-relative and relative hrefs are resolved against
+                // the page's url.
                 string href = doc.DocumentNode.Descendants()
                     .Where(el => el.Name == "link" 
                                     && el.Attributes["rel"] != null 
                                         && el.Attributes["rel"].Value == "shortcut icon" 
                                             && el.Attributes["href"] != null)
-                    .Select(el => el.Attributes["href"].Value)
+                    .Select(el => new Uri(new Uri(url), el.Attributes["href"].Value).AbsoluteUri)
                     .FirstOrDefault();
-
-                // Covers protocol-relative hrefs such as "//host/icon.png"; a path like
-                // "/icon.png" becomes "http:/icon.png" and fails to download.
-                if (!href.StartsWith("http")) {
-                    href = "http:" + href;
-                }
 
                 using (WebClient wc = new WebClient()) {
                     base64icon = Convert.ToBase64String(wc.DownloadData(href));
@@ -67,12 +63,8 @@ namespace GUI {
                                     && el.Attributes["rel"] != null
                                         && el.Attributes["rel"].Value == "icon"
                                             && el.Attributes["href"] != null)
-                    .Select(el => el.Attributes["href"].Value)
+                    .Select(el => new Uri(new Uri(url), el.Attributes["href"].Value).AbsoluteUri)
                     .FirstOrDefault();
-
-               if (!href.StartsWith("http")) {
-                    href = "http:" + href;
-                }
 
 
                 using (WebClient wc = new WebClient()) {
@@ -86,8 +78,8 @@ namespace GUI {
             string base64icon = null;
             try {
                 using (WebClient wc = new WebClient()) {
-                    // For a url ending in "/", this yields "//favicon.ico".
-                    base64icon = Convert.ToBase64String(wc.DownloadData(url + "/favicon.ico"));
+                    // Guesses /favicon.ico at the root of the url's site.
+                    base64icon = Convert.ToBase64String(wc.DownloadData(new Uri(new Uri(url), "/favicon.ico")));
                 }
             } catch (Exception) { }
 

@@ -20,10 +20,10 @@ namespace GUI {
                     SyndicationFeed feed = SyndicationFeed.Load(reader);
                     reader.Close();
 
-                    // A feed without a description, or with no image url, throws here, skipping
-                    // the steps after it.
+                    // A feed without a description leaves it empty; with no image url, the download
+                    // below, the last step, throws and leaves Image empty.
                     f.Title = feed.Title.Text;
-                    f.Description = feed.Description.Text;
+                    f.Description = feed.Description?.Text;
                     var furl = (from l in feed.Links where (l.RelationshipType == "alternate") select l.Uri.AbsoluteUri).LastOrDefault();
                     // The site page from the last alternate link is tried first, then the feed url
                     // itself.
@@ -60,13 +60,12 @@ namespace GUI {
                             newItems++;
                             FeedItem ni = new FeedItem();
                             ni.OriginalID = item.Id;
-                            // An item without a title or summary throws and ends the loop, keeping
-                            // the items already added.
-                            ni.Title = item.Title.Text;
-                            ni.Summary = item.Summary.Text;
-                            // DateTime drops the offset, so times are stored in the feed's own
-                            // zone.
-                            ni.PublishDate = item.PublishDate.DateTime;
+                            // An item without a title or summary is added with that field empty.
+                            ni.Title = item.Title?.Text;
+                            ni.Summary = item.Summary?.Text;
+                            // Stored in local time, so items of feeds in other zones show and sort
+                            // right.
+                            ni.PublishDate = item.PublishDate.LocalDateTime;
 
                             feed.FeedItem.Add(ni);
                         }
