@@ -20,7 +20,8 @@ namespace GUI
 
         private void AddButton_Click(object sender, RoutedEventArgs e)
         {
-            // Closes the dialog without reading UrlTextBox, so Add and Cancel behave alike here.
+            MainViewModel viewModel = (MainViewModel)DataContext;
+            viewModel.AddFeed.Execute(UrlTextBox.Text);
             this.Close();
         }
     }

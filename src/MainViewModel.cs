@@ -94,8 +94,9 @@ namespace GUI {
             _feedItemSource = new CollectionViewSource();
             _feedSource = new CollectionViewSource();
             // Load() fills Local, an observable collection that tracks later adds and removes, so
-            // the feed list follows CreateFeed and RemoveFeed.
-            db.FeedSet.Load();
+            // the feed list follows CreateFeed and RemoveFeed. The items are loaded with the feeds,
+            // so that UpdateFeed's threads never load them through the context.
+            db.FeedSet.Include(f => f.FeedItem).Load();
             _feedSource.Source = db.FeedSet.Local;
             _feedSource.View.CurrentChanged += delegate (object x, EventArgs y) {
 
@@ -171,7 +172,8 @@ namespace GUI {
         /// </summary>
         private async void UpdateAllFeedsAsync() {
             var tasks = new List<Task>();
-            // Iterates the DbSet, which queries the database rather than Local.
+            // Iterates the DbSet, which queries the database rather than Local; the feeds and their
+            // items are tracked already, so only this thread uses the context.
             foreach (var feed in db.FeedSet) {
                 feed.Updating = true;
                 var t = FeedHandler.UpdateFeedAsync(feed).ContinueWith(
