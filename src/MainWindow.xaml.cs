@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Data;
 using System.ComponentModel;
+using Ganss.Xss;
 
 namespace GUI
 {
@@ -29,12 +30,10 @@ namespace GUI
         private void FeedItemsList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             FeedItem curItem = (FeedItem)(FeedItemsList.SelectedItem);
-            if (curItem != null)
+            if (curItem != null && !string.IsNullOrEmpty(curItem.Summary))
             {
-                if (!string.IsNullOrEmpty(curItem.Summary))
-                {
-                    FeedItemContent.NavigateToString(string.Format("<HTML><HEAD><meta http-equiv='Content-Type' content='text/html;charset=UTF-8'></HEAD><BODY>{0}</BODY></HTML>", curItem.Summary));
-                }
+                // The summary comes from the feed, so scripts and active markup are taken out first.
+                FeedItemContent.NavigateToString(string.Format("<HTML><HEAD><meta http-equiv='Content-Type' content='text/html;charset=UTF-8'></HEAD><BODY>{0}</BODY></HTML>", new HtmlSanitizer().Sanitize(curItem.Summary)));
             }
             else
             {
