@@ -78,10 +78,17 @@ namespace GUI {
 
 
         public async static Task<int> UpdateFeedAsync(Feed feed) {
-            // LongRunning asks for a dedicated thread, since the fetch blocks on the network.
-            var task = new Task<int>(() => UpdateFeed(feed), TaskCreationOptions.LongRunning);
+            // LongRunning asks for a dedicated thread, since the fetch blocks on the network. That
+            // thread fills a copy that no context tracks; the new items join the feed back on the
+            // caller's thread.
+            var fetched = new Feed { URL = feed.URL, FeedItem = feed.FeedItem.ToList() };
+            var task = new Task<int>(() => UpdateFeed(fetched), TaskCreationOptions.LongRunning);
             task.Start();
-            return await task;
+            int newItems = await task;
+            foreach (FeedItem ni in fetched.FeedItem.Except(feed.FeedItem)) {
+                feed.FeedItem.Add(ni);
+            }
+            return newItems;
         }
     }
 }
