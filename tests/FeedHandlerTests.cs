@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -89,10 +91,30 @@ namespace GUI.Tests {
             a.Read = true;
             Assert.Equal(2, feed.Unread);
 
+            // The refresh thread leaves the feed alone; the new items join it on the caller's thread.
             var other = new Feed { URL = feed.URL };
-            Assert.Equal(3, await FeedHandler.UpdateFeedAsync(other));
+            var own = SynchronizationContext.Current;
+            var caller = new PostedCallbacks();
+            SynchronizationContext.SetSynchronizationContext(caller);
+            Task<int> update = FeedHandler.UpdateFeedAsync(other);
+            SynchronizationContext.SetSynchronizationContext(own);
+            Action resume = caller.Posted.Take();
+            Assert.Empty(other.FeedItem);
+            resume();
+            Assert.Equal(3, await update);
             Assert.Equal(feed.FeedItem.Select(i => i.OriginalID), other.FeedItem.Select(i => i.OriginalID));
         }
         #endregion
+
+        /// <summary>
+        /// Keeps what is posted to it until the test runs it, as a window's thread would.
+        /// </summary>
+        private class PostedCallbacks : SynchronizationContext {
+            public readonly BlockingCollection<Action> Posted = new BlockingCollection<Action>();
+
+            public override void Post(SendOrPostCallback d, object state) {
+                Posted.Add(() => d(state));
+            }
+        }
     }
 }
