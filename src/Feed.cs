@@ -28,9 +28,9 @@ namespace GUI {
         public virtual ICollection<FeedItem> FeedItem { get; set; }
         #endregion
 
-        #region INotifyPropertChangedImp
+        #region INotifyPropertyChangedImp
         public event PropertyChangedEventHandler PropertyChanged;
-        public void NotifyPropertChanged(string propertyName) {
+        public void NotifyPropertyChanged(string propertyName) {
             if (PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
@@ -41,7 +41,7 @@ namespace GUI {
             get { return _Updating; }
             set {
                 _Updating = value;
-                NotifyPropertChanged("Updating"); //notifies the view of the updating state
+                NotifyPropertyChanged("Updating"); //notifies the view of the updating state
             }
         }
         /// <summary>
@@ -52,7 +52,7 @@ namespace GUI {
             get { return FeedItem.Count(x => (!x.Read)); }
             set {
                 _Unread = value;
-                NotifyPropertChanged("Unread"); //notifies to the view the unread feed
+                NotifyPropertyChanged("Unread"); //notifies to the view the unread feed
             }
         }
         #endregion

@@ -27,9 +27,9 @@ namespace GUI {
 
         #endregion
 
-        #region INotifyPropertChangedImp
+        #region INotifyPropertyChangedImp
         public event PropertyChangedEventHandler PropertyChanged;
-        public void NotifyPropertChanged(string propertyName) {
+        public void NotifyPropertyChanged(string propertyName) {
             if (PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }

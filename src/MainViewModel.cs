@@ -11,7 +11,7 @@ using System.Windows.Input;
 namespace GUI {
     class MainViewModel : IDisposable, INotifyPropertyChanged {
         DatabaseContainer db;
-        #region INotifyPropertChangedImp
+        #region INotifyPropertyChangedImp
         public event PropertyChangedEventHandler PropertyChanged;
         #endregion
         #region properties
@@ -27,7 +27,7 @@ namespace GUI {
         FeedItem _currentFeedItem;
         public FeedItem CurrentFeedItem {
             get { return _currentFeedItem; }
-            set { _currentFeedItem = value; this.NotifyPropertChanged("CurrentFeedItem"); }
+            set { _currentFeedItem = value; this.NotifyPropertyChanged("CurrentFeedItem"); }
         }
         private CollectionViewSource _feedSource;
         public CollectionViewSource FeedSource {
@@ -80,7 +80,7 @@ namespace GUI {
         }
 
         #region props
-        public void NotifyPropertChanged(string propertyName) {
+        public void NotifyPropertyChanged(string propertyName) {
             if(PropertyChanged != null)
                 PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
@@ -181,7 +181,7 @@ namespace GUI {
                         // Runs on a pool thread; only property-change events are raised, and the
                         // item view is refreshed once after all tasks finish.
                         feed.Updating = false;
-                        feed.NotifyPropertChanged("Unread");
+                        feed.NotifyPropertyChanged("Unread");
                     }
                 );
                 tasks.Add(t);
@@ -197,9 +197,9 @@ namespace GUI {
         /// </summary>
         private void MarkRead(FeedItem fi) {
             fi.Read = true;
-            fi.NotifyPropertChanged("Read");
+            fi.NotifyPropertyChanged("Read");
             // Unread is computed, so the parent feed must be told to recount.
-            fi.Feed.NotifyPropertChanged("Unread");
+            fi.Feed.NotifyPropertyChanged("Unread");
             db.SaveChanges();
 
 
