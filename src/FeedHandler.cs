@@ -52,10 +52,10 @@ namespace GUI {
                 IList<string> knownIDs = feed.FeedItem.Select(b => b.OriginalID).ToList();
 
                 using (XmlReader reader = XmlReader.Create(feed.URL)) {
-                    SyndicationFeed syndica = SyndicationFeed.Load(reader);
+                    SyndicationFeed syndicationFeed = SyndicationFeed.Load(reader);
                     reader.Close();
 
-                    foreach (SyndicationItem item in syndica.Items) {
+                    foreach (SyndicationItem item in syndicationFeed.Items) {
                         if (!knownIDs.Contains(item.Id)) {
                             newItems++;
                             FeedItem ni = new FeedItem();
