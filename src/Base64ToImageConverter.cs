@@ -23,11 +23,7 @@ namespace GUI {
                 }
             } catch (Exception) { }
 
-            Uri resourceUri = new Uri("pack://application:,,,/Icons/RssFallback.png");
-
-            BitmapImage favicon = new BitmapImage(resourceUri);
-
-            return favicon;
+            return new BitmapImage(new Uri("pack://application:,,,/Icons/RssFallback.png"));
         }
 
         /// <summary>

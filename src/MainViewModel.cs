@@ -110,9 +110,7 @@ namespace GUI {
 
                     if (_feedItemSource.View != null)
                         _feedItemSource.View.CurrentChanged += delegate (object x1, EventArgs y1) {
-                            FeedItem fi;
-
-                            fi = _feedItemSource.View.CurrentItem as FeedItem;
+                            FeedItem fi = _feedItemSource.View.CurrentItem as FeedItem;
 
                             if (fi != null) {
                                 SetCurrentFeedItem();

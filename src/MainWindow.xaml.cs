@@ -23,13 +23,12 @@ namespace GUI
         {
             Database.SetInitializer<DatabaseContainer>(new CreateDatabaseIfNotExists<DatabaseContainer>());
             InitializeComponent();
-            MainViewModel viewModel = new MainViewModel();
-            DataContext = viewModel;
+            DataContext = new MainViewModel();
         }
 
         private void FeedItemsList_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            FeedItem curItem = (FeedItem)(FeedItemsList.SelectedItem);
+            FeedItem curItem = (FeedItem)FeedItemsList.SelectedItem;
             if (curItem != null && !string.IsNullOrEmpty(curItem.Summary))
             {
                 // The summary comes from the feed, so scripts and active markup are taken out first.
